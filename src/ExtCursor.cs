@@ -70,6 +70,18 @@ namespace ExtCursors
         internal const int LR_DEFAULTSIZE = 0x00000040;
         internal const int IMAGE_CURSOR = 2;
 
+        internal enum LoadCursorType
+        {
+            IMAGE_CURSOR = ExtCursor.IMAGE_CURSOR,
+        }
+
+        internal enum LoadImageCustom
+        {
+            LR_DEFAULTCOLOR = ExtCursor.LR_DEFAULTCOLOR,
+            LR_LOADFROMFILE = ExtCursor.LR_LOADFROMFILE,
+            LR_DEFAULTSIZE = ExtCursor.LR_DEFAULTSIZE,
+        }
+
         #endregion
 
         #region "Constructors"

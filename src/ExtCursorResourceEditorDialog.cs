@@ -302,10 +302,10 @@ namespace ExtCursors
 							(
 								IntPtr.Zero, 
 								_LocalValue, 
-								(uint)(0x0002), 
+								(int)(0x0002), 
 								0, 
 								0, 
-								(uint)(0x0010 | 0x0000 | 0x0040)
+								(int)(0x0010 | 0x0000 | 0x0040)
 							);
 						
 						if (_HCursor != IntPtr.Zero)
