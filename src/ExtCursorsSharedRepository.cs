@@ -198,6 +198,8 @@ namespace ExtCursors
                     // The list must exist here: every cached handle gets a list when first added,
                     // and its key is removed together with that list.
                     this._HandleUsedByDictionary[HCursor].Add(Target);
+                    // A handle queued for destruction is in use again.
+                    this._UnusedHandles.Remove(HCursor);
                     ret = true;
                 }
             }
