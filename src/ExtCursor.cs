@@ -96,7 +96,7 @@ namespace ExtCursors
 
         public ExtCursor(Bitmap pCursorImage, Bitmap pCursorMaskImage, Point pHotSpot)
         {
-            _LoadFrom = _DesignLoadCursorFrom.None;
+            _LoadFrom = _DesignLoadCursorFrom.FromImage;
 
             this.ConstructFromImage(pCursorImage, pCursorMaskImage, pHotSpot);
         }
@@ -401,8 +401,7 @@ namespace ExtCursors
 
         /// <summary>
         /// Builds an owned cursor from one image-list entry, with the mask taken from the list's
-        /// ILD_MASK rendering. The hotspot is fixed at (5,5) in both branches and does not follow
-        /// pHotSpot.
+        /// ILD_MASK rendering and the hotspot at pHotSpot.
         /// </summary>
         private void ConstructFromImageList(ImageList pImageList, int pImageIndex, Point pHotSpot, Boolean pWithCrossHairs)
         {
@@ -454,8 +453,8 @@ namespace ExtCursors
 
                     ExtCursor.ICONINFO _IconInfo = new ExtCursor.ICONINFO();
                     _IconInfo.fIcon = 0;
-                    _IconInfo.xHotspot = 5;
-                    _IconInfo.yHotspot = 5;
+                    _IconInfo.xHotspot = pHotSpot.X;
+                    _IconInfo.yHotspot = pHotSpot.Y;
                     _IconInfo.hbmMask = _MaskBitmapHBitmap;
                     _IconInfo.hbmColor = _ImageBitmapHBitmap;
                     this.AssignHCursor(ExtCursor.CreateIconIndirect(_IconInfo), true);
@@ -510,8 +509,8 @@ namespace ExtCursors
 
                     ExtCursor.ICONINFO _IconInfo = new ExtCursor.ICONINFO();
                     _IconInfo.fIcon = 0;
-                    _IconInfo.xHotspot = 5;
-                    _IconInfo.yHotspot = 5;
+                    _IconInfo.xHotspot = pHotSpot.X;
+                    _IconInfo.yHotspot = pHotSpot.Y;
                     _IconInfo.hbmMask = _MaskBitmapHBitmap;
                     _IconInfo.hbmColor = _ImageBitmapHBitmap;
                     this.AssignHCursor(ExtCursor.CreateIconIndirect(_IconInfo), true);
@@ -949,9 +948,10 @@ namespace ExtCursors
 
                         if (!_FileExists)
                         {
-                            // Stops once the stored path has no directory parts left, so the loop
-                            // always ends even when the file is never found.
-                            if (_DirPath == "")
+                            // Stops once the stored path has no directory parts left (empty for a
+                            // relative path, null past a root), so the loop always ends even when the
+                            // file is never found.
+                            if (String.IsNullOrEmpty(_DirPath))
                             {
                                 break;
                             }
@@ -1058,14 +1058,13 @@ namespace ExtCursors
         internal void DoHandleCreated()
         {
             // Handle events are never raised in the designer or during initialization. Handlers
-            // run through DynamicInvoke with only an EventArgs argument, so a handler expecting
-            // the (sender, e) signature will fail here.
+            // get this ExtCursor as the sender.
             if (!DesignMode && !_Initializing)
             {
                 Delegate _Delegate = Events[ExtCursor.EventHandleCreated];
                 if (_Delegate != null)
                 {
-                    _Delegate.DynamicInvoke(new object[] { new EventArgs() });
+                    _Delegate.DynamicInvoke(new object[] { this, new EventArgs() });
                 }
             }
         }
@@ -1077,7 +1076,7 @@ namespace ExtCursors
                 Delegate _Delegate = Events[ExtCursor.EventHandleDestroyed];
                 if (_Delegate != null)
                 {
-                    _Delegate.DynamicInvoke(new object[] { new EventArgs() });
+                    _Delegate.DynamicInvoke(new object[] { this, new EventArgs() });
                 }
             }
         }
@@ -1127,9 +1126,9 @@ namespace ExtCursors
         {
             get
             {
-                // The stream is only exposed for None sources, so just cursors without a file or
-                // resource origin have their bytes serialized into the form.
-                if (_LoadFrom == _DesignLoadCursorFrom.None)
+                // The stream is only exposed for None and LocalResource sources, so just cursors
+                // without a file or resource origin have their bytes serialized into the form.
+                if (_LoadFrom == _DesignLoadCursorFrom.None || _LoadFrom == _DesignLoadCursorFrom.LocalResource)
                 {
                     if (_CursorStream != null)
                     {

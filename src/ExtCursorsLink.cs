@@ -40,10 +40,10 @@ namespace ExtCursors
             {
                 // A cursor still initializing is finished first so its Cursor is loaded before
                 // being read.
-                if (cursor._Initializing)
+                if (cursor != null && cursor._Initializing)
                     cursor.EndInit();
 
-                if (cursor.Cursor != null)
+                if (cursor != null && cursor.Cursor != null)
                 {
                     control.Cursor = cursor.Cursor;
                 }

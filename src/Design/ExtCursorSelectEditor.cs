@@ -65,8 +65,7 @@ namespace ExtCursors.Design
 		/// <returns>True if the ExtCursor in the context is is a valid ExtCursor instance; otherwise false</returns>
 		public override bool GetPaintValueSupported(ITypeDescriptorContext context)
 		{
-			// A null context throws here, unlike GetEditStyle, which checks for it.
-			if( context.Instance != null )
+			if( context != null && context.Instance != null )
 			{
 				// Painting is decided by the current property value, not the instance being
 				// edited, so only ExtCursor values get a preview.
