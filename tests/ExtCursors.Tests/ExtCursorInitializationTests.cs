@@ -47,13 +47,14 @@ namespace ExtCursors.Tests
         }
 
         [Fact]
-        public void LocalCursorLocationThatIsNowhereEndsWithNoCursor()
+        public async Task LocalCursorLocationThatIsNowhereEndsWithNoCursor()
         {
             ExtCursor cursor = new ExtCursor();
             cursor.BeginInit();
             cursor.CursorLocationLocal = true;
             cursor.CursorLocation = "/tmp/nowhere/sub/x.cur";
-            Assert.True(Task.Run(() => cursor.EndInit()).Wait(10000));
+            Task endInit = Task.Run(() => cursor.EndInit());
+            Assert.Same(endInit, await Task.WhenAny(endInit, Task.Delay(10000)));
             Assert.Null(cursor.Cursor);
         }
 
