@@ -1127,7 +1127,8 @@ namespace ExtCursors
             get
             {
                 // The stream is only exposed for None and LocalResource sources, so just cursors
-                // without a file or resource origin have their bytes serialized into the form.
+                // whose bytes live in the form itself (a file cached at design time included) have
+                // them serialized into the form.
                 if (_LoadFrom == _DesignLoadCursorFrom.None || _LoadFrom == _DesignLoadCursorFrom.LocalResource)
                 {
                     if (_CursorStream != null)
