@@ -69,7 +69,10 @@ namespace ExtCursors.Stubs
             try
             {
                 byte[] data = File.ReadAllBytes(name);
-                data = FirstAniFrame(data, 12) ?? data;
+                if (data.Length >= 12 && System.Text.Encoding.ASCII.GetString(data, 0, 4) == "RIFF")
+                {
+                    data = FirstAniFrame(data, 12);
+                }
                 int count = BitConverter.ToUInt16(data, 4);
                 if (BitConverter.ToUInt16(data, 0) != 0 || count == 0)
                 {
@@ -112,10 +115,6 @@ namespace ExtCursors.Stubs
         /// <summary>The first "icon" chunk of an .ani file's RIFF chunks, or null.</summary>
         private static byte[] FirstAniFrame(byte[] data, int start)
         {
-            if (start == 12 && (data.Length < 12 || System.Text.Encoding.ASCII.GetString(data, 0, 4) != "RIFF"))
-            {
-                return null;
-            }
             for (int at = start; at + 8 <= data.Length; )
             {
                 string id = System.Text.Encoding.ASCII.GetString(data, at, 4);
