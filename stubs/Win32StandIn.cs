@@ -2,7 +2,9 @@
 // libExtCursorsStandIn.so (win32standin.c). LoadImage and CreateIconIndirect read the cursor file
 // or the bitmaps they are handed, write a one-entry .cur and make a real X cursor from it with
 // Mono's System.Windows.Forms.Cursor; DestroyCursor frees those; DeleteObject frees the bitmaps
-// that Mono's Bitmap.GetHbitmap makes. ImageList_Draw can't work here: Mono gives every ImageList
+// that Mono's Bitmap.GetHbitmap makes. Mono's Cursor can't read an image whose width is not a
+// multiple of 8, so CreateIconIndirect widens the image to the next one, the added columns
+// transparent, as Windows makes a cursor from a bitmap of any width. ImageList_Draw can't work here: Mono gives every ImageList
 // the handle -1, so the images can't be found from it; it draws nothing and returns false.
 using System;
 using System.Collections.Generic;
@@ -146,7 +148,7 @@ namespace ExtCursors.Stubs
                 using (Bitmap color = Image.FromHbitmap(info.hbmColor))
                 using (Bitmap mask = Image.FromHbitmap(info.hbmMask))
                 {
-                    int width = color.Width, height = color.Height, maskStride = (width + 31) / 32 * 4;
+                    int width = (color.Width + 7) / 8 * 8, height = color.Height, maskStride = (width + 31) / 32 * 4;
                     byte[] image = new byte[40 + width * height * 4 + maskStride * height];
                     using (BinaryWriter writer = new BinaryWriter(new MemoryStream(image)))
                     {
@@ -159,8 +161,8 @@ namespace ExtCursors.Stubs
                         int row = height - 1 - y;
                         for (int x = 0; x < width; x++)
                         {
-                            Color pixel = color.GetPixel(x, y);
-                            Color maskPixel = mask.GetPixel(x, y);
+                            Color pixel = x < color.Width ? color.GetPixel(x, y) : Color.Transparent;
+                            Color maskPixel = x < color.Width ? mask.GetPixel(x, y) : Color.White;
                             bool transparent = pixel.A == 0 || (maskPixel.R == 255 && maskPixel.G == 255 && maskPixel.B == 255);
                             if (transparent)
                             {

@@ -48,8 +48,8 @@ namespace ExtCursors.Tests
         [Fact]
         public void BitmapsGiveCursors()
         {
-            using (Bitmap image = new Bitmap(16, 16))
-            using (Bitmap mask = new Bitmap(16, 16))
+            using (Bitmap image = new Bitmap(20, 20))
+            using (Bitmap mask = new Bitmap(20, 20))
             {
                 using (Graphics graphics = Graphics.FromImage(mask))
                 {
@@ -68,8 +68,9 @@ namespace ExtCursors.Tests
         public void ImageListEntryGivesACursor()
         {
             using (ImageList images = new ImageList())
-            using (Bitmap image = new Bitmap(16, 16))
+            using (Bitmap image = new Bitmap(20, 20))
             {
+                images.ImageSize = new Size(20, 20);
                 image.SetPixel(4, 4, Color.Red);
                 images.Images.Add(image);
                 AssertLoaded(new ExtCursor(images, 0, new Point(4, 4)));
