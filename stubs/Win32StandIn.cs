@@ -2,9 +2,11 @@
 // libExtCursorsStandIn.so (win32standin.c). LoadImage and CreateIconIndirect read the cursor file
 // or the bitmaps they are handed, write a one-entry .cur and make a real X cursor from it with
 // Mono's System.Windows.Forms.Cursor; DestroyCursor frees those; DeleteObject frees the bitmaps
-// that Mono's Bitmap.GetHbitmap makes. Mono's Cursor can't read an image whose width is not a
-// multiple of 8, so CreateIconIndirect widens the image to the next one, the added columns
-// transparent, as Windows makes a cursor from a bitmap of any width. ImageList_Draw can't work here: Mono gives every ImageList
+// that Mono's Bitmap.GetHbitmap makes. Mono's Cursor reads the AND-mask rows without their
+// padding to 4 bytes, so it reads an image right only at a width that is a multiple of 32 (and
+// can't read one whose width is not a multiple of 8); CreateIconIndirect widens the image to the
+// next multiple of 32, the added columns transparent, as Windows makes a cursor from a bitmap of
+// any width. ImageList_Draw can't work here: Mono gives every ImageList
 // the handle -1, so the images can't be found from it; it draws nothing and returns false.
 using System;
 using System.Collections.Generic;
@@ -148,7 +150,7 @@ namespace ExtCursors.Stubs
                 using (Bitmap color = Image.FromHbitmap(info.hbmColor))
                 using (Bitmap mask = Image.FromHbitmap(info.hbmMask))
                 {
-                    int width = (color.Width + 7) / 8 * 8, height = color.Height, maskStride = (width + 31) / 32 * 4;
+                    int width = (color.Width + 31) / 32 * 32, height = color.Height, maskStride = (width + 31) / 32 * 4;
                     byte[] image = new byte[40 + width * height * 4 + maskStride * height];
                     using (BinaryWriter writer = new BinaryWriter(new MemoryStream(image)))
                     {
