@@ -261,6 +261,8 @@ namespace ExtCursors
             if (!_SharedCursorAssigned)
             {
                 _SharedHandle = false;
+                // Kept for a non-shared cursor too, so that a rebuild at a new size reloads the file.
+                _CursorLocation = pFilename;
 
                 FileStream _CursorFileStream = null;
                 try
@@ -350,6 +352,7 @@ namespace ExtCursors
             if (!_SharedCursorAssigned)
             {
                 _SharedHandle = false;
+                _CursorLocation = pFilename;
 
                 this.LoadFromFileEx(pFilename, pDefaultSize, pPreferredSize);
             }

@@ -291,6 +291,13 @@ namespace ExtCursors
 					_LocalCursor.Dispose();
 					_LocalCursor = null;
 				}
+				// The handle loaded before is destroyed first, as Dispose destroys the last one.
+				if (_OwnedHandle && _HCursor != IntPtr.Zero)
+				{
+					ExtCursor.DestroyCursor(_HCursor);
+					_HCursor = IntPtr.Zero;
+					_OwnedHandle = false;
+				}
 				
 				bool ok=false;
 				if (_LocalValue != "")

@@ -24,6 +24,17 @@ namespace ExtCursors.Tests
         }
 
         [Fact]
+        public void UnsharedFileCursorKeepsItsFileThroughANewSize()
+        {
+            ExtCursor unshared = new ExtCursor(CursorFiles.Path("busy.ani"), false);
+            unshared.SizeDefault = false;
+            AssertLoaded(unshared);
+            ExtCursor sized = new ExtCursor(CursorFiles.Path("sizes.cur"), false, new Size(16, 16), false);
+            sized.SizePreferred = new Size(32, 32);
+            AssertLoaded(sized);
+        }
+
+        [Fact]
         public void FileThatIsNotACursorOrIsMissingThrows()
         {
             Exception error = Assert.Throws<Exception>(() => new ExtCursor(CursorFiles.Path("notacursor.cur"), false));
