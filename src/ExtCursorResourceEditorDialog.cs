@@ -304,15 +304,14 @@ namespace ExtCursors
 				{
 					try
 					{
-						//IMAGE_CURSOR, LR_LOADFROMFILE | LR_DEFAULTCOLOR | LR_DEFAULTSIZE
 						_HCursor = ExtCursor.LoadImage
 							(
 								IntPtr.Zero, 
 								_LocalValue, 
-								(int)(0x0002), 
+								ExtCursor.IMAGE_CURSOR, 
 								0, 
 								0, 
-								(int)(0x0010 | 0x0000 | 0x0040)
+								ExtCursor.LR_LOADFROMFILE | ExtCursor.LR_DEFAULTCOLOR | ExtCursor.LR_DEFAULTSIZE
 							);
 						
 						if (_HCursor != IntPtr.Zero)
