@@ -321,10 +321,9 @@ namespace ExtCursors
             if (!_SharedCursorAssigned)
             {
                 ResourceManager _CursorResourceManager = new ResourceManager(pResXName, pResourceAssembly);
-                object _ResourceObject = _CursorResourceManager.GetObject(pResourceName);
                 // The resource must be stored as a byte array; a missing resource gives null here,
                 // and any other type makes the cast throw.
-                byte[] _ResourceBytes = (byte[])_ResourceObject;
+                byte[] _ResourceBytes = (byte[])_CursorResourceManager.GetObject(pResourceName);
                 this.LoadFromStream(_ResourceBytes);
             }
         }
@@ -396,8 +395,7 @@ namespace ExtCursors
             if (!_SharedCursorAssigned)
             {
                 ResourceManager _CursorResourceManager = new ResourceManager(pResXName, pResourceAssembly);
-                object _ResourceObject = _CursorResourceManager.GetObject(pResourceName);
-                byte[] _ResourceBytes = (byte[])_ResourceObject;
+                byte[] _ResourceBytes = (byte[])_CursorResourceManager.GetObject(pResourceName);
                 this.LoadFromStreamEx(_ResourceBytes, pDefaultSize, pPreferredSize);
             }
         }
@@ -909,10 +907,7 @@ namespace ExtCursors
                         // held in a different assembly will not be found here.
                         Assembly _Assembly = Assembly.GetEntryAssembly();
                         ResourceManager _CursorResourceManager = new ResourceManager(_ResXName, _Assembly);
-                        byte[] _ResourceBytes;
-                        object _ResourceObject = _CursorResourceManager.GetObject(_ResourceName);
-
-                        _ResourceBytes = (byte[])_ResourceObject;
+                        byte[] _ResourceBytes = (byte[])_CursorResourceManager.GetObject(_ResourceName);
 
                         _CursorStream = new MemoryStream(_ResourceBytes);
 

@@ -142,8 +142,7 @@ namespace ExtCursors
                             Assysource = Assembly.GetEntryAssembly();
                         }
                         ResourceManager resxmanager = new ResourceManager(Target._ResXName, Assysource);
-                        object _FileObj = resxmanager.GetObject(Target._ResourceName, null);
-                        byte[] binary = (byte[])_FileObj;
+                        byte[] binary = (byte[])resxmanager.GetObject(Target._ResourceName, null);
 
                         // LoadImage can only read a file, so the resource bytes are written to a
                         // temp file, which the finally block deletes.
