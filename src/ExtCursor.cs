@@ -864,7 +864,7 @@ namespace ExtCursors
                 ExtCursorsSharedRepository.Instance.RemovePreviousReferences(this, true);
             }
 
-            Boolean _NotAssigned = false;
+            Boolean _Assigned = false;
             // A cached stream takes priority over every other source, so the stream must be
             // cleared whenever the source changes, or the old image would be reloaded.
             if (_CursorStream != null)
@@ -890,11 +890,9 @@ namespace ExtCursors
             {
                 if (DesignMode)
                 {
-                    // A true return here means the cursor did load; it is named _NotAssigned but
-                    // is used as a success flag before caching the file in _CursorStream.
-                    _NotAssigned = this.LoadFromFileEx(_Filename, _DefaultSize, _PreferredSize);
+                    _Assigned = this.LoadFromFileEx(_Filename, _DefaultSize, _PreferredSize);
 
-                    if (_NotAssigned)
+                    if (_Assigned)
                     {
                         this.LoadCursorStreamFromFile(_Filename);
                     }
