@@ -594,14 +594,14 @@ namespace ExtCursors
 					}
 					else
 					{
-						DesignCursorResources craft = (DesignCursorResources)listBox_Resources.Items[e.Index];
+						DesignCursorResources csr = (DesignCursorResources)listBox_Resources.Items[e.Index];
 						r = new Rectangle(new Point(e.Bounds.X + 2, e.Bounds.Y + 2), _CursorSize);
 						e.Graphics.FillRectangle(SystemBrushes.ControlLight, r);
 						e.Graphics.DrawRectangle(p, r);
 						
-						if (craft.Cursor != null)
+						if (csr.Cursor != null)
 						{
-							craft.Cursor.DrawStretched(e.Graphics, r);
+							csr.Cursor.DrawStretched(e.Graphics, r);
 							
 							if (panel_ProjectResource.Enabled==false)
 							{
@@ -613,7 +613,7 @@ namespace ExtCursors
 						// width, plus a few pixels of gap.
 						r = new Rectangle(new Point(e.Bounds.X + _CursorSize.Width + 5, e.Bounds.Y), new Size(e.Bounds.Width - (_CursorSize.Width + 5), e.Bounds.Height));
 						//draw text
-						e.Graphics.DrawString(craft.Name, listBox_Resources.Font, b, r, _StringFormat);
+						e.Graphics.DrawString(csr.Name, listBox_Resources.Font, b, r, _StringFormat);
 					}
 				}
 			}

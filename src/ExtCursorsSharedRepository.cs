@@ -98,7 +98,7 @@ namespace ExtCursors
             bool ret = false;
             string ident = "";
             IntPtr HCursor = IntPtr.Zero;
-            FileStream TempFilePtr = null;
+            FileStream TempFileStream = null;
             string TempFile = "";
             string Path_;
             switch (Target._LoadFrom)
@@ -147,12 +147,12 @@ namespace ExtCursors
                         // LoadImage can only read a file, so the resource bytes are written to a
                         // temp file, which the finally block deletes.
                         TempFile = Path.GetTempFileName();
-                        TempFilePtr = new FileStream(TempFile, FileMode.Open, FileAccess.Write, FileShare.None);
-                        TempFilePtr.Write(binary, 0, binary.Length);
-                        TempFilePtr.Flush();
-                        TempFilePtr.Close();
-                        TempFilePtr.Dispose();
-                        TempFilePtr = null;
+                        TempFileStream = new FileStream(TempFile, FileMode.Open, FileAccess.Write, FileShare.None);
+                        TempFileStream.Write(binary, 0, binary.Length);
+                        TempFileStream.Flush();
+                        TempFileStream.Close();
+                        TempFileStream.Dispose();
+                        TempFileStream = null;
                         Path_ = TempFile;
                     }
 
@@ -205,10 +205,10 @@ namespace ExtCursors
             catch { }
             finally
             {
-                if (TempFilePtr != null)
+                if (TempFileStream != null)
                 {
-                    TempFilePtr.Close();
-                    TempFilePtr.Dispose();
+                    TempFileStream.Close();
+                    TempFileStream.Dispose();
                 }
                 if (TempFile != "" && File.Exists(TempFile))
                 {

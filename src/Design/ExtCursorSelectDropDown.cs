@@ -57,8 +57,8 @@ namespace ExtCursors.Design
             if ( this._Context != null && this._Context.Container != null ) {
                 // Any failure while listing components leaves only the "(none)" entry.
                 try {
-                    IDesignerHost design_design_host = this._Context.GetService( typeof( IDesignerHost ) ) as IDesignerHost;
-                    IContainer container = design_design_host.RootComponent.Site.Container;
+                    IDesignerHost designer_host = this._Context.GetService( typeof( IDesignerHost ) ) as IDesignerHost;
+                    IContainer container = designer_host.RootComponent.Site.Container;
                     foreach ( object obj_curr in container.Components ) {
                         if ( obj_curr is ExtCursors.ExtCursor ) {
                             int i_Added = this.listBox_ExtCursors.Items.Add( obj_curr );

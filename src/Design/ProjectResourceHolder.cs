@@ -89,8 +89,8 @@ namespace ExtCursors.Design
                             Culture = strVals[3].Trim();
                             PublicKeyToken = strVals[4].Trim();
 
-                            string cProject = System.IO.Path.GetExtension(FilenameCheckWhole).ToLower();
-                            if (cProject == ".ani" || cProject == ".cur")
+                            string ext = System.IO.Path.GetExtension(FilenameCheckWhole).ToLower();
+                            if (ext == ".ani" || ext == ".cur")
                             {
                                 if (ResType.ToLower() == "system.byte[]")
                                 {
