@@ -15,7 +15,7 @@ namespace ExtCursors.Tests
     {
     }
 
-    /// <summary>Jobs 10 to 12: the components on a design surface, as the designer holds them.</summary>
+    /// <summary>The components on a design surface, as the designer holds them.</summary>
     public class DesignTimeTests : IDisposable
     {
         private readonly DesignSurface _Surface = new DesignSurface();
@@ -43,8 +43,6 @@ namespace ExtCursors.Tests
             return (T)parent.Controls.Find(name, true)[0];
         }
 
-        // Job 10
-
         [Fact]
         public void CursorFileTakesAFileAResourceOrNothing()
         {
@@ -69,8 +67,6 @@ namespace ExtCursors.Tests
             Assert.Equal("", cursor.Resource);
             Assert.Throws<Exception>(() => converter.ConvertFrom(context, null, CursorFiles.Path("missing.cur")));
         }
-
-        // Job 11
 
         [Fact]
         public void ResourceDialogPicksAProjectCursorAndFindsItAgain()
@@ -110,8 +106,6 @@ namespace ExtCursors.Tests
             });
             Assert.Equal("", cleared);
         }
-
-        // Job 12
 
         private static void Raise(Control control, string method, EventArgs e)
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ExtCursors.Tests
 {
-    /// <summary>Job 7: an ExtCursor set up the way a form's InitializeComponent sets it up.</summary>
+    /// <summary>An ExtCursor set up the way a form's InitializeComponent sets it up.</summary>
     public class ExtCursorInitializationTests
     {
         [Fact]

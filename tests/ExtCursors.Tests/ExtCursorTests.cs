@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ExtCursors.Tests
 {
-    /// <summary>Jobs 1 to 5: an ExtCursor from each kind of source.</summary>
+    /// <summary>An ExtCursor from each kind of source.</summary>
     public class ExtCursorTests
     {
         private static void AssertLoaded(ExtCursor cursor)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ExtCursors.Tests
 {
-    /// <summary>Job 8: ExtCursorsLink gives controls the cursors of ExtCursors.</summary>
+    /// <summary>ExtCursorsLink gives controls the cursors of ExtCursors.</summary>
     public class ExtCursorsLinkTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ExtCursors.Tests
 {
-    /// <summary>Job 6: shareable cursors of one source and size share one handle.</summary>
+    /// <summary>Shareable cursors of one source and size share one handle.</summary>
     public class ExtCursorsSharedRepositoryTests
     {
         [Fact]
